@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 
 namespace DWGVIEWXLib
 {
@@ -205,6 +207,117 @@ namespace DWGVIEWXLib
 		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
 		[DispId(-552)]
 		public virtual extern void AboutBox();
+
+		public virtual extern event _DDwgViewXEvents_MouseDownEventHandler MouseDown;
+
+		public virtual extern event _DDwgViewXEvents_MouseUpEventHandler MouseUp;
+	}
+	internal sealed class _DDwgViewXEvents_EventProvider : _DDwgViewXEvents_Event, IDisposable
+	{
+		private IConnectionPointContainer m_ConnectionPointContainer;
+
+		private ArrayList m_aEventSinkHelpers;
+
+		private IConnectionPoint m_ConnectionPoint;
+
+		public event _DDwgViewXEvents_MouseDownEventHandler MouseDown
+		{
+			add
+			{
+				Advise((_DDwgViewXEvents_SinkHelper sinkHelper) => sinkHelper.m_MouseDownDelegate = value);
+			}
+			remove
+			{
+				Unadvise((_DDwgViewXEvents_SinkHelper sinkHelper) => sinkHelper.m_MouseDownDelegate, value);
+			}
+		}
+
+		public event _DDwgViewXEvents_MouseUpEventHandler MouseUp
+		{
+			add
+			{
+				Advise((_DDwgViewXEvents_SinkHelper sinkHelper) => sinkHelper.m_MouseUpDelegate = value);
+			}
+			remove
+			{
+				Unadvise((_DDwgViewXEvents_SinkHelper sinkHelper) => sinkHelper.m_MouseUpDelegate, value);
+			}
+		}
+
+		private void Advise(Action<_DDwgViewXEvents_SinkHelper> setDelegate)
+		{
+			lock (this)
+			{
+				if (m_ConnectionPoint == null)
+				{
+					Guid riid = typeof(_DDwgViewXEvents).GUID;
+					m_ConnectionPointContainer.FindConnectionPoint(ref riid, out m_ConnectionPoint);
+					m_aEventSinkHelpers = new ArrayList();
+				}
+				_DDwgViewXEvents_SinkHelper sinkHelper = new _DDwgViewXEvents_SinkHelper();
+				m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
+				setDelegate(sinkHelper);
+				m_aEventSinkHelpers.Add(sinkHelper);
+			}
+		}
+
+		private void Unadvise(Func<_DDwgViewXEvents_SinkHelper, Delegate> getDelegate, Delegate handler)
+		{
+			lock (this)
+			{
+				if (m_aEventSinkHelpers == null)
+				{
+					return;
+				}
+				foreach (_DDwgViewXEvents_SinkHelper sinkHelper in m_aEventSinkHelpers)
+				{
+					Delegate sinkDelegate = getDelegate(sinkHelper);
+					if (sinkDelegate != null && sinkDelegate.Equals(handler))
+					{
+						m_aEventSinkHelpers.Remove(sinkHelper);
+						m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
+						if (m_aEventSinkHelpers.Count == 0)
+						{
+							ReleaseConnectionPoint();
+						}
+						return;
+					}
+				}
+			}
+		}
+
+		private void ReleaseConnectionPoint()
+		{
+			Marshal.ReleaseComObject(m_ConnectionPoint);
+			m_ConnectionPoint = null;
+			m_aEventSinkHelpers = null;
+		}
+
+		public _DDwgViewXEvents_EventProvider(object P_0)
+		{
+			m_ConnectionPointContainer = (IConnectionPointContainer)P_0;
+		}
+
+		~_DDwgViewXEvents_EventProvider()
+		{
+			Dispose();
+		}
+
+		public void Dispose()
+		{
+			lock (this)
+			{
+				if (m_ConnectionPoint != null)
+				{
+					foreach (_DDwgViewXEvents_SinkHelper sinkHelper in m_aEventSinkHelpers)
+					{
+						m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
+					}
+					ReleaseConnectionPoint();
+				}
+			}
+			GC.SuppressFinalize(this);
+		}
 	}
 	[ClassInterface(ClassInterfaceType.None)]
 	[TypeLibType(TypeLibTypeFlags.FHidden)]
