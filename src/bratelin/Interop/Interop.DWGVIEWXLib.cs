@@ -293,9 +293,9 @@ namespace DWGVIEWXLib
 			m_aEventSinkHelpers = null;
 		}
 
-		public _DDwgViewXEvents_EventProvider(object P_0)
+		public _DDwgViewXEvents_EventProvider(object connectionPointContainer)
 		{
-			m_ConnectionPointContainer = (IConnectionPointContainer)P_0;
+			m_ConnectionPointContainer = (IConnectionPointContainer)connectionPointContainer;
 		}
 
 		~_DDwgViewXEvents_EventProvider()
@@ -329,21 +329,19 @@ namespace DWGVIEWXLib
 
 		public int m_dwCookie;
 
-		public void MouseDown(short a, short b, int c, int d)
+		public void MouseDown(short Button, short Shift, int x, int y)
 		{
 			if (m_MouseDownDelegate != null)
 			{
-				m_MouseDownDelegate(a, b, c, d);
-				return;
+				m_MouseDownDelegate(Button, Shift, x, y);
 			}
 		}
 
-		public void MouseUp(short a, short b, int c, int d)
+		public void MouseUp(short Button, short Shift, int x, int y)
 		{
 			if (m_MouseUpDelegate != null)
 			{
-				m_MouseUpDelegate(a, b, c, d);
-				return;
+				m_MouseUpDelegate(Button, Shift, x, y);
 			}
 		}
 
