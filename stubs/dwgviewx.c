@@ -199,7 +199,7 @@ void Click (short button, short shift, int x, int y)
 
 #define PLAIN(name) static void name (Control *c) { call (#name "()"); }
 #define TEXT(name) static void name (Control *c, BSTR s) { char *t = utf8 (s); call (#name "(\"%s\")", t); free (t); }
-#define FOUR_SHORTS(name) static void name (Control *c, short a, short b, short d, short e) { call (#name "(%d, %d, %d, %d)", a, b, d, e); }
+#define FOUR_SHORTS(name) static void name (Control *c, short x1, short y1, short x2, short y2) { call (#name "(%d, %d, %d, %d)", x1, y1, x2, y2); }
 
 PLAIN (ZoomAll) PLAIN (ZoomIn) PLAIN (ZoomOut) PLAIN (ZoomRectByMouse) PLAIN (PanByMouse) PLAIN (Print) PLAIN (Layer)
 PLAIN (PrintA) PLAIN (Measure) PLAIN (Area) PLAIN (MarkerRedLine) PLAIN (MarkerText) PLAIN (MarkerRect)
