@@ -130,24 +130,32 @@ namespace DWGVIEWXLib.Tests
 			// Mono does not start the event provider on viewer.MouseDown += ...; .NET Framework does so this way.
 			ComEventInterfaceAttribute events = (ComEventInterfaceAttribute)typeof(_DDwgViewXEvents_Event).GetCustomAttributes(typeof(ComEventInterfaceAttribute), false)[0];
 			_DDwgViewXEvents_Event provider = (_DDwgViewXEvents_Event)Activator.CreateInstance(events.EventProvider, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { viewer }, null);
-			List<string> calls = new List<string>();
-			_DDwgViewXEvents_MouseDownEventHandler down = (button, shift, x, y) => calls.Add("down " + button + " " + shift + " " + x + " " + y);
-			_DDwgViewXEvents_MouseDownEventHandler second = (button, shift, x, y) => calls.Add("second " + x);
-			_DDwgViewXEvents_MouseUpEventHandler up = (button, shift, x, y) => calls.Add("up " + button + " " + shift + " " + x + " " + y);
-			provider.MouseDown -= down;
-			provider.MouseUp += up;
-			provider.MouseDown += down;
-			provider.MouseDown += second;
-			Click(1, 4, 30, 40);
-			Assert.Equal(new[] { "down 1 4 30 40", "second 30", "up 1 4 30 40" }, calls);
-			calls.Clear();
-			provider.MouseDown -= down;
-			Click(2, 0, 5, 6);
-			Assert.Equal(new[] { "second 5", "up 2 0 5 6" }, calls);
-			calls.Clear();
-			((IDisposable)provider).Dispose();
-			Click(1, 0, 7, 8);
-			Assert.Empty(calls);
+			// An undisposed provider's finalizer aborts Mono at exit, which would hide a failed assertion.
+			try
+			{
+				List<string> calls = new List<string>();
+				_DDwgViewXEvents_MouseDownEventHandler down = (button, shift, x, y) => calls.Add("down " + button + " " + shift + " " + x + " " + y);
+				_DDwgViewXEvents_MouseDownEventHandler second = (button, shift, x, y) => calls.Add("second " + x);
+				_DDwgViewXEvents_MouseUpEventHandler up = (button, shift, x, y) => calls.Add("up " + button + " " + shift + " " + x + " " + y);
+				provider.MouseDown -= down;
+				provider.MouseUp += up;
+				provider.MouseDown += down;
+				provider.MouseDown += second;
+				Click(1, 4, 30, 40);
+				Assert.Equal(new[] { "down 1 4 30 40", "second 30", "up 1 4 30 40" }, calls);
+				calls.Clear();
+				provider.MouseDown -= down;
+				Click(2, 0, 5, 6);
+				Assert.Equal(new[] { "second 5", "up 2 0 5 6" }, calls);
+				calls.Clear();
+				((IDisposable)provider).Dispose();
+				Click(1, 0, 7, 8);
+				Assert.Empty(calls);
+			}
+			finally
+			{
+				((IDisposable)provider).Dispose();
+			}
 		}
 	}
 }
